@@ -88,6 +88,11 @@ public class Dra2_AnimControler : MonoBehaviour {
 				dra_is_bullet_hit = false;
 				StartCoroutine(WaitHitBody());
 			}
+			if(dra_is_dead)
+			{
+				dra_is_dead = false;
+				StartCoroutine(WaitDead());
+			}
 			
 			}
 				IEnumerator WaitHitBody()

@@ -86,6 +86,11 @@ public class Dra3_AnimControler : MonoBehaviour {
 				dra_is_bullet_hit = false;
 				StartCoroutine(WaitHitBody());
 			}
+			if(dra_is_dead)
+			{
+				dra_is_dead = false;
+				StartCoroutine(WaitDead());
+			}
 			
 			}
 				IEnumerator WaitHitBody()

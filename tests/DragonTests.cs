@@ -94,4 +94,20 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 		Run(10);
 		Assert.True(animation.IsPlaying("fly"));
 	}
+
+	[Fact]
+	public void DeathDropsTheDragonToTheGround()
+	{
+		var (transform, animation, _) = Dragon(new Vector3(0, 5, 0), new Vector3(0, 5, 8));
+		Run(20);
+		SetFlag("dra_is_dead", true);
+		Run(1);
+		Assert.False(Flag("dra_is_dead"));
+		Assert.False(Flag("is_fly"));
+		Assert.True(animation.IsPlaying("fallToGround"));
+		var fallen = transform.position;
+		Assert.Equal(0.3f, fallen.y);
+		Run(300);
+		Assert.Equal(fallen, transform.position);
+	}
 }
