@@ -47,7 +47,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 
-	public enum PlayMode { StopSameLayer, StopAll }
+	public enum PlayMode { StopAll }
 
 	public class AnimationClip { public string name; }
 
