@@ -30,7 +30,7 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 		for (int i = 0; i < frames; i++) FrameLoop.Step(Frame);
 	}
 
-	static (Transform, Animation, dynamic) Dragon(Vector3 start, params Vector3[] points)
+	static (Transform, Animation) Dragon(Vector3 start, params Vector3[] points)
 	{
 		var dragon = new GameObject();
 		dragon.transform.position = start;
@@ -43,14 +43,14 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 		controller.stop = 0.5f;
 		controller.range = 10f;
 		controller.range2 = 20f;
-		return (dragon.transform, animation, controller);
+		return (dragon.transform, animation);
 	}
 
 	[Fact]
 	public void FliesToEachPointInTurnThenBites()
 	{
 		var points = new[] { new Vector3(0, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 2, 0) };
-		var (transform, animation, _) = Dragon(new Vector3(0, 0, 0), points);
+		var (transform, animation) = Dragon(new Vector3(0, 0, 0), points);
 		Run(1);
 		Assert.True(animation.IsPlaying("fly"));
 		int reached = 0;
@@ -67,14 +67,14 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 	[Fact]
 	public void TurnsInPlaceBetweenRangesAndHoldsStillBeyond()
 	{
-		var (transform, _, _) = Dragon(new Vector3(0, 0, 0), new Vector3(15, 0, 0));
+		var (transform, _) = Dragon(new Vector3(0, 0, 0), new Vector3(15, 0, 0));
 		Run(200);
 		Assert.Equal(0f, transform.position.x);
 		Assert.Equal(0f, transform.position.z);
 		Assert.True(transform.forward.x > 0.99f);
 
 		FrameLoop.Clear();
-		var (far, _, _) = Dragon(new Vector3(0, 0, 0), new Vector3(25, 0, 0));
+		var (far, _) = Dragon(new Vector3(0, 0, 0), new Vector3(25, 0, 0));
 		Run(200);
 		Assert.Equal(0f, far.position.z);
 		Assert.Equal(1f, far.forward.z);
@@ -83,7 +83,7 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 	[Fact]
 	public void HitPlaysFlyAttackForThreeSeconds()
 	{
-		var (_, animation, _) = Dragon(new Vector3(0, 0, 0), new Vector3(25, 0, 0));
+		var (_, animation) = Dragon(new Vector3(0, 0, 0), new Vector3(25, 0, 0));
 		Run(1);
 		SetFlag("dra_is_bullet_hit", true);
 		Run(1);
@@ -98,7 +98,7 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 	[Fact]
 	public void DeathDropsTheDragonToTheGround()
 	{
-		var (transform, animation, _) = Dragon(new Vector3(0, 5, 0), new Vector3(0, 5, 8));
+		var (transform, animation) = Dragon(new Vector3(0, 5, 0), new Vector3(0, 5, 8));
 		Run(20);
 		SetFlag("dra_is_dead", true);
 		Run(1);
