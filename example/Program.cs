@@ -33,7 +33,8 @@ var points = path.Select(waypoint =>
 }
 
 var dra2 = Dragon<Dra2_AnimControler>();
-var dragons = new[] { ("Dra2", dra2), ("Dra3", Dragon<Dra3_AnimControler>()) };
+var dra3 = Dragon<Dra3_AnimControler>();
+var dragons = new[] { ("Dra2", dra2), ("Dra3", dra3) };
 var shown = new string[dragons.Length];
 for (int frame = 1; frame <= 3000; frame++)
 {
@@ -48,7 +49,7 @@ for (int frame = 1; frame <= 3000; frame++)
 		shown[i] = animation.clip.name;
 		Console.WriteLine($"{frame * Frame:F2} s  {name}: {shown[i]} at {transform.position}");
 	}
-	if (frame > 50 && !Dra2_AnimControler.is_fly && !Dra3_AnimControler.is_fly && !dra2.animation.IsPlaying("fly_attack"))
+	if (frame > 50 && !dra2.animation.GetComponent<Dra2_AnimControler>().is_fly && !dra3.animation.GetComponent<Dra3_AnimControler>().is_fly && !dra2.animation.IsPlaying("fly_attack"))
 		break;
 }
 foreach (var (name, (transform, _)) in dragons)

@@ -20,15 +20,16 @@ public class Dra3_AnimControler : MonoBehaviour {
 		public int moveSpeed = 3;
 		public int rotationSpeed = 3;
 		/// <summary>
-		/// Static: one value for all instances, and Start does not restore it.
+		/// One value per instance; each new instance starts flying.
 		/// </summary>
-		public static bool is_fly = true;
+		public bool is_fly = true;
 		public static bool dra_is_bullet_hit;
 		public static bool dra_is_dead;
 		public float range = 10f;
 		public float range2 = 10f;
 		
 		int index;
+		int hits;
 		
 	 
 		void Start(){
@@ -97,10 +98,15 @@ public class Dra3_AnimControler : MonoBehaviour {
 	{
 		GetComponent<Animation>().clip = GetComponent<Animation>()["fly_attack"].clip;
 		GetComponent<Animation>().CrossFade("fly_attack",0.5f,PlayMode.StopAll);
+		hits++;
 		yield return new WaitForSeconds(3);
 		
+		// Only the last hit gives fly back, and only to a creature still flying.
+		if(--hits == 0 && is_fly)
+		{
 		GetComponent<Animation>().clip = GetComponent<Animation>()["fly"].clip;
 		GetComponent<Animation>().CrossFade("fly",0.5f,PlayMode.StopAll);
+		}
 	}
 	
 	

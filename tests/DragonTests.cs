@@ -17,13 +17,13 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 	protected DragonTests()
 	{
 		FrameLoop.Clear();
-		SetFlag("is_fly", true);
 		SetFlag("dra_is_bullet_hit", false);
 		SetFlag("dra_is_dead", false);
 	}
 
 	static void SetFlag(string name, bool value) => typeof(T).GetField(name).SetValue(null, value);
 	static bool Flag(string name) => (bool)typeof(T).GetField(name).GetValue(null);
+	static bool Flying(Animation animation) => (bool)typeof(T).GetField("is_fly").GetValue(animation.GetComponent<T>());
 
 	static void Run(int frames)
 	{
@@ -51,17 +51,21 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 	{
 		var points = new[] { new Vector3(0, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 2, 0) };
 		var (transform, animation) = Dragon(new Vector3(0, 0, 0), points);
+		var (_, other) = Dragon(new Vector3(0, 0, 0), new Vector3(25, 0, 0));
 		Run(1);
 		Assert.True(animation.IsPlaying("fly"));
 		int reached = 0;
-		for (int i = 0; i < 1000 && Flag("is_fly"); i++)
+		for (int i = 0; i < 1000 && Flying(animation); i++)
 		{
 			Run(1);
 			if (reached < points.Length && Vector3.Distance(transform.position, points[reached]) <= 0.5f) reached++;
 		}
 		Assert.Equal(points.Length, reached);
-		Assert.False(Flag("is_fly"));
+		Assert.False(Flying(animation));
 		Assert.True(animation.IsPlaying("bite"));
+		// Another dragon, and one made after (a reloaded scene), fly on.
+		Assert.True(Flying(other));
+		Assert.True(Flying(Dragon(new Vector3(0, 0, 0), points).Item2));
 	}
 
 	[Fact]
@@ -103,7 +107,7 @@ public abstract class DragonTests<T> where T : MonoBehaviour, new()
 		SetFlag("dra_is_dead", true);
 		Run(1);
 		Assert.False(Flag("dra_is_dead"));
-		Assert.False(Flag("is_fly"));
+		Assert.False(Flying(animation));
 		Assert.True(animation.IsPlaying("fallToGround"));
 		var fallen = transform.position;
 		Assert.Equal(0.3f, fallen.y);
