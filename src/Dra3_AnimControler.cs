@@ -83,7 +83,6 @@ public class Dra3_AnimControler : MonoBehaviour {
 			if(dra_is_bullet_hit)
 			{
 				// The flag is reset before starting, so each hit runs WaitHitBody once.
-				// Overlapping hits each switch back to fly after their own 3 s.
 				dra_is_bullet_hit = false;
 				StartCoroutine(WaitHitBody());
 			}
